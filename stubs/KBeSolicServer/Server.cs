@@ -181,15 +181,15 @@ namespace KBeSolicServer
         {
             MethodInfo method = typeof(IKBeSolicWCF).GetMethods()
                 .First(m => m.GetCustomAttribute<OperationContractAttribute>().Action == request.Headers.Action);
-            ParameterInfo[] parameters = method.GetParameters();
-            object[] args = new object[parameters.Length];
+            object[] args = new object[method.GetParameters().Length];
+            ParameterInfo[] inputs = method.GetParameters().Where(p => !p.IsOut).ToArray();
             XmlDictionaryReader reader = request.GetReaderAtBodyContents();
             reader.ReadStartElement(method.Name, Namespace);
-            foreach (ParameterInfo parameter in parameters.Where(p => !p.IsOut))
+            foreach (ParameterInfo parameter in inputs)
             {
                 args[parameter.Position] = Serializer(parameter).ReadObject(reader);
             }
-            Console.WriteLine(method.Name + "(" + string.Join(", ", parameters.Where(p => !p.IsOut).Select(p => Show(args[p.Position]))) + ")");
+            Console.WriteLine(method.Name + "(" + string.Join(", ", inputs.Select(p => Show(args[p.Position]))) + ")");
 
             Message reply;
             try
