@@ -56,7 +56,7 @@ namespace KBeSolicBD
         /// </summary>
         private void InicializaServer() {
 
-            // This replaces com with a fresh channel. The faulted one is not closed here.
+            // This replaces com with a fresh channel. Set_Appserver aborts the faulted one.
             this.Set_Appserver(g_valueA,g_valueB);
 
             if (this.ProgramLogin(g_data_in, out g_data_out,out g_Txterror) != 0) {
@@ -78,7 +78,11 @@ namespace KBeSolicBD
             g_valueB = valueB;
 
             // Each call creates a new channel, so a session opened on the previous channel,
-            // including its login, does not carry over.
+            // including its login, does not carry over. The previous channel is aborted first.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKBeSolicWCF>(valueA, valueB).Channel;
 
         }

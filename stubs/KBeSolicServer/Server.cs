@@ -37,6 +37,14 @@ namespace KBeSolicServer
             this.port = port;
         }
 
+        /// <summary>
+        /// Connections that are open now, one for each session.
+        /// </summary>
+        public int Connections
+        {
+            get { lock (clients) { return clients.Count; } }
+        }
+
         public static void Main(string[] args)
         {
             new Server(int.Parse(args[0])).Start();

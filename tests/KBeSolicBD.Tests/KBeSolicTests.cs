@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System.Threading;
 using KBeSolicBD;
 using KBeSolicServer;
 using Xunit;
@@ -17,13 +18,14 @@ namespace KBeSolicBD.Tests
         private delegate int Call(object pDataIn, out object pDataOut, out string pStError);
 
         private readonly Server server;
+        private readonly int port;
         private readonly KBeSolic solic = new KBeSolic();
 
         public KBeSolicTests()
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             server = new Server(port);
             server.Start();
@@ -119,10 +121,13 @@ namespace KBeSolicBD.Tests
         }
 
         [Fact]
-        public void Dispose_ClosesTheChannel_AndDoesNothingBeforeSetAppserver()
+        public void SetAppserverAgainAndDispose_CloseTheChannel_AndDoNothingBeforeSetAppserver()
         {
             new KBeSolic().Dispose();
             Login();
+            solic.Set_Appserver("127.0.0.1", port.ToString());
+            Login();
+            Assert.True(SpinWait.SpinUntil(() => server.Connections == 1, 5000));
             solic.Dispose();
             Assert.Throws<COMException>(() => solic.BuscarFechaServidor());
         }
