@@ -35,8 +35,8 @@ namespace KBeSolicBD
         /// The connection values from the last Set_Appserver call, reused when the channel is
         /// rebuilt.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// This inactivity message is appended to the exception type name when a call times out or
@@ -57,7 +57,7 @@ namespace KBeSolicBD
         private void InicializaServer() {
 
             // This replaces com with a fresh channel. Set_Appserver aborts the faulted one.
-            this.Set_Appserver(g_valueA,g_valueB);
+            this.Set_Appserver(g_host,g_port);
 
             if (this.ProgramLogin(g_data_in, out g_data_out,out g_Txterror) != 0) {
                 throw new COMException(g_Txterror);
@@ -74,8 +74,8 @@ namespace KBeSolicBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             // Each call creates a new channel, so a session opened on the previous channel,
             // including its login, does not carry over. The previous channel is aborted first.
