@@ -155,23 +155,22 @@ namespace KBeSolicBD
             {
                 Params = "";
             }
-            Object[] obj2;
+            Object[] arrParams;
             if ((Params is object[]) && !(Params is DBNull))
             {
-                obj2 = (object[])Params;
+                arrParams = (object[])Params;
             }
             else
             {
-                // A single value is wrapped into a one-element array. For example, 5 becomes { 5
-                // }.
-                obj2 = new Object[1];
-                obj2[0] = Params;
+                // A single value is wrapped into a one-element array. For example, 5 becomes { 5 }.
+                arrParams = new Object[1];
+                arrParams[0] = Params;
 
             }
 
             try
             {
-                obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref obj2, ref OwnerData);
+                obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 // Params is reset to an empty string after the call, so the caller never gets back
                 // the array the service returned through the reference parameter.
                 Params = "";
@@ -186,7 +185,7 @@ namespace KBeSolicBD
             {
 
                 InicializaServer();
-                obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref obj2, ref OwnerData);
+                obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return obj;
             }
@@ -208,22 +207,22 @@ namespace KBeSolicBD
         {
 
 
-            Object [] obj2;
+            Object [] arrData;
             if (!(Data is DBNull))
             {
-                obj2 = (object[])Data;
+                arrData = (object[])Data;
             }
             else
             {
                 // DBNull is sent as the one-element array { "" }.
-                obj2 = new Object[1];
-                obj2[0] = "";    
+                arrData = new Object[1];
+                arrData[0] = "";    
             }
 
 
             try
             {
-                return com.AS_DataRequest(ProviderName, obj2);
+                return com.AS_DataRequest(ProviderName, arrData);
 
             }
             catch (FaultException ex)
@@ -235,7 +234,7 @@ namespace KBeSolicBD
 
                 // Log in again and retry once, the same way as the other data calls.
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, obj2);
+                return com.AS_DataRequest(ProviderName, arrData);
                 
             }
             catch (TimeoutException timeProblem)
