@@ -66,7 +66,7 @@ namespace KBeSolicBD
 
         }
 
-        #region IServidorCom Members
+        #region IKBeSolic Members
 
         /// <summary>
         /// Must be called before any other member. Calling it again drops the current channel and
@@ -365,7 +365,7 @@ namespace KBeSolicBD
         #endregion
         #endregion
 
-        #region IServer Members
+        #region IKBeSolic Members
 
         /// <summary>
         /// Stores the login input before the call, because InicializaServer replays it on
