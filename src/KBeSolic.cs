@@ -572,8 +572,7 @@ namespace KBeSolicBD
             {
                 object[] objDataInTmp = (object[])pDataIN;
 
-                int intResponse = com.GenerarRMT(objDataInTmp);
-                return intResponse;
+                return com.GenerarRMT(objDataInTmp);
 
 
             }
